@@ -59,7 +59,7 @@ namespace PST_RestorerLogic
 
             TargetpstStore = curSession.Stores.AddPSTStore(destPSTFile);
 
-            for (int i =1 ; i < curSession.Stores.Count ; i++)
+            for (int i =1 ; i < curSession.Stores.Count + 1; i++)
             {
                 Console.WriteLine(curSession.Stores[i].Name);
             }
@@ -87,7 +87,6 @@ namespace PST_RestorerLogic
             DirectoryInfo curDir = new DirectoryInfo(sourcePath);
             RDOFolder destFolder = null;
 
-            int cnt = 1;
             try
             {
 
@@ -96,9 +95,7 @@ namespace PST_RestorerLogic
                 {
                     FileInfo curFile = pstFiles[x]; ;
                     Redemption.IRDOPstStore pstStore = null;
-                    // The counter is appended to the full path, so the first file opens as
-                    // "<name>.DK_ExchData1", the next as "...2".
-                    pstStore = curSession.Stores.AddPSTStore(curFile.FullName + cnt++);
+                    pstStore = curSession.Stores.AddPSTStore(curFile.FullName);
                     FileInfo[] TempFile = curDir.GetFiles("*.DK_ExchSyncData");
                     // If the directory has no .DK_ExchSyncData file, indexing [0] throws, which
                     // the outer catch logs, and subfolders of this directory are then skipped.
