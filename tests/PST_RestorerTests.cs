@@ -70,5 +70,23 @@ namespace PST_RestorerLogic.Tests
             Assert.Contains("Recovered.pst", console);
             Assert.Equal("Inbox[Hello,Standup,Sub[Card]]", RecoveredOutline());
         }
+
+        [Fact]
+        public void RestorePST_MergesDataFilesOfOneFolderAndLogsAFolderWithoutSyncRecord()
+        {
+            AddBackupFolder("backup/Mail", "A", "Mail", "<item class=\"IPM.Post\" subject=\"a\" />");
+            AddBackupFolder("backup/Mail", "B", null, "<item class=\"IPM.Post\" subject=\"b\" />");
+            string broken = AddBackupFolder("backup/Broken", "Lost", null, "<item class=\"IPM.Post\" subject=\"lost\" />");
+            AddBackupFolder("backup/Broken/Child", "Child", "Child", "<item class=\"IPM.Post\" subject=\"child\" />");
+            Directory.CreateDirectory(Path.Combine(work, "out"));
+            File.WriteAllText(Path.Combine(work, "out", "Recovered.pst"), "<folder name=\"Top\"><folder name=\"Old\" /></folder>");
+
+            Restore();
+
+            Assert.Contains(RecoveredOutline(), new[] { "Mail[a,b]", "Mail[b,a]" });
+            string log = File.ReadAllText(Path.Combine(work, "out", "PST_Restorer.txt"));
+            Assert.Contains("Error in adding new folder name", log);
+            Assert.Contains("Error Restoring : " + broken, log);
+        }
     }
 }
