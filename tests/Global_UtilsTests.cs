@@ -1,4 +1,3 @@
-using PST_RestorerLogic;
 using Xunit;
 
 namespace PST_RestorerLogic.Tests

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using PST_RestorerLogic;
 using Xunit;
 
 namespace PST_RestorerLogic.Tests
