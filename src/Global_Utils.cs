@@ -24,7 +24,7 @@ namespace PST_RestorerLogic
                 {
                     //Unicode Encode Covering all characterset
                     byte[] byteContents = Encoding.Unicode.GetBytes(strText);
-                    System.Security.Cryptography.SHA256 hash = new System.Security.Cryptography.SHA256CryptoServiceProvider();
+                    using System.Security.Cryptography.SHA256 hash = new System.Security.Cryptography.SHA256CryptoServiceProvider();
                     byte[] hashText = hash.ComputeHash(byteContents);
 
 

@@ -96,112 +96,117 @@ namespace PST_RestorerLogic
                     FileInfo curFile = pstFiles[x]; ;
                     Redemption.IRDOPstStore pstStore = null;
                     pstStore = curSession.Stores.AddPSTStore(curFile.FullName);
-                    FileInfo[] TempFile = curDir.GetFiles("*.DK_ExchSyncData");
-                    // If the directory has no .DK_ExchSyncData file, indexing [0] throws, which
-                    // the outer catch logs, and subfolders of this directory are then skipped.
-                    Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData curFolderData = new Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData(TempFile[0].FullName);
-                    curFolderData.Desrialize();
-                    string DestFolderName = curFolderData.DataFullName;
-                    // Keeps the file name without its extension, e.g. "C:\b\Inbox.DK_ExchSyncData"
-                    // becomes "Inbox".
-                    DestFolderName = DestFolderName.Substring(DestFolderName.LastIndexOf('\\') + 1);
-                    DestFolderName = DestFolderName.Replace(".DK_ExchSyncData", "");
-
-
                     try
                     {
-                        // Adding a name that already exists throws, and the catch below then
-                        // reuses the existing folder.
-                        destFolder = root.Folders.Add(DestFolderName);
-                    }
-                    catch(Exception ex)
-                    {
-                        WriteToLog("Error in adding new folder name, will try to get exisitng...");
-                        WriteToLog(ex.Message);
-                        foreach (RDOFolder folder in root.Folders)
+                        FileInfo[] TempFile = curDir.GetFiles("*.DK_ExchSyncData");
+                        // If the directory has no .DK_ExchSyncData file, indexing [0] throws, which
+                        // the outer catch logs; its subfolders are still restored, under the current parent.
+                        Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData curFolderData = new Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData(TempFile[0].FullName);
+                        curFolderData.Desrialize();
+                        string DestFolderName = curFolderData.DataFullName;
+                        // Keeps the file name without its extension, e.g. "C:\b\Inbox.DK_ExchSyncData"
+                        // becomes "Inbox".
+                        DestFolderName = DestFolderName.Substring(DestFolderName.LastIndexOf('\\') + 1);
+                        DestFolderName = DestFolderName.Replace(".DK_ExchSyncData", "");
+
+
+                        try
                         {
-                            if (folder.Name == DestFolderName)
-                            {
-                                destFolder = folder;
-                                break;
-                            }
+                            // Adding a name that already exists throws, and the catch below then
+                            // reuses the existing folder.
+                            destFolder = root.Folders.Add(DestFolderName);
                         }
-
-                        if (destFolder == null)
-                            throw new Exception("Error getting exising folder : " + DestFolderName);
-                    }
-
-                    // Redemption collections are 1-based, so the index runs from 1 to Count
-                    // inclusive.
-                    for (int i = 1; i < pstStore.IPMRootFolder.Items.Count + 1; i++)
-                    {
-                        Redemption.RDOMail Mail = pstStore.IPMRootFolder.Items[i];
-                        // Matches any class containing "note" in any case, e.g. "IPM.Note". Only
-                        // its embedded items are copied, not the note itself.
-                        if (Mail.MessageClass.ToLower().Contains("note")) //we have an embeded appointment
+                        catch(Exception ex)
                         {
-
-                            for (int a = 1; a < Mail.Attachments.Count + 1; a++)
+                            WriteToLog("Error in adding new folder name, will try to get exisitng...");
+                            WriteToLog(ex.Message);
+                            foreach (RDOFolder folder in root.Folders)
                             {
-
-                                Redemption.RDOAttachment curAttach = Mail.Attachments[a];
-                                if (curAttach.Type == rdoAttachmentType.olEmbeddeditem)
+                                if (folder.Name == DestFolderName)
                                 {
-                                    Redemption.RDOMail embededMail = curAttach.EmbeddedMsg;
-                                    embededMail.CopyTo(destFolder);
+                                    destFolder = folder;
+                                    break;
                                 }
+                            }
+
+                            if (destFolder == null)
+                                throw new Exception("Error getting exising folder : " + DestFolderName);
+                        }
+
+                        // Redemption collections are 1-based, so the index runs from 1 to Count
+                        // inclusive.
+                        for (int i = 1; i < pstStore.IPMRootFolder.Items.Count + 1; i++)
+                        {
+                            Redemption.RDOMail Mail = pstStore.IPMRootFolder.Items[i];
+                            // Matches any class containing "note" in any case, e.g. "IPM.Note". Only
+                            // its embedded items are copied, not the note itself.
+                            if (Mail.MessageClass.ToLower().Contains("note")) //we have an embeded appointment
+                            {
+
+                                for (int a = 1; a < Mail.Attachments.Count + 1; a++)
+                                {
+
+                                    Redemption.RDOAttachment curAttach = Mail.Attachments[a];
+                                    if (curAttach.Type == rdoAttachmentType.olEmbeddeditem)
+                                    {
+                                        Redemption.RDOMail embededMail = curAttach.EmbeddedMsg;
+                                        embededMail.CopyTo(destFolder);
+                                    }
+
+                                }
+                                // This changes only the source item and is never copied to the target.
+                                Mail.MessageClass = "IPM.Appointment";
 
                             }
-                            // This changes only the source item and is never copied to the target.
-                            Mail.MessageClass = "IPM.Appointment";
+                            else
+                            {
+                                Mail.CopyTo(destFolder);
+                            }
+
 
                         }
-                        else
-                        {
-                            Mail.CopyTo(destFolder);
-                        }
 
-
+                        // Saves after each data file so earlier files' items persist before the source
+                        // store is removed.
+                        TargetpstStore.Save();
                     }
-
-                    // Saves after each data file so earlier files' items persist before the source
-                    // store is removed.
-                    TargetpstStore.Save();
-                    pstStore.Remove();
-                }
-
-
-
-                // Subfolder failures are logged here so this folder's restored items are kept.
-                try
-                {
-                    DirectoryInfo[] subDirs = curDir.GetDirectories();
-
-                    for (int subDir = 0; subDir < subDirs.Length; subDir++)
+                    finally
                     {
-                        DirectoryInfo subFolder = subDirs[subDir];
-                        // destFolder stays null when the directory has no data files, so its
-                        // subfolders attach to the current parent.
-                        if (destFolder == null)
-                            RecursiveRestoreFoldersToPst(subFolder.FullName, root, curSession);
-                        else
-                            RecursiveRestoreFoldersToPst(subFolder.FullName, destFolder, curSession);
+                        pstStore.Remove();
                     }
-
-
-
-
                 }
-                catch (Exception ex)
-                {
-                    WriteToLog("Error Restoring SubFolder: " + sourcePath);
-                    WriteToLog(ex.Message);
-                }
-
             }
             catch (Exception ex)
             {
                 WriteToLog("Error Restoring : " + sourcePath);
+                WriteToLog(ex.Message);
+            }
+
+
+
+            // Subfolder failures are logged here so this folder's restored items are kept.
+            try
+            {
+                DirectoryInfo[] subDirs = curDir.GetDirectories();
+
+                for (int subDir = 0; subDir < subDirs.Length; subDir++)
+                {
+                    DirectoryInfo subFolder = subDirs[subDir];
+                    // destFolder stays null when the directory has no data files, so its
+                    // subfolders attach to the current parent.
+                    if (destFolder == null)
+                        RecursiveRestoreFoldersToPst(subFolder.FullName, root, curSession);
+                    else
+                        RecursiveRestoreFoldersToPst(subFolder.FullName, destFolder, curSession);
+                }
+
+
+
+
+            }
+            catch (Exception ex)
+            {
+                WriteToLog("Error Restoring SubFolder: " + sourcePath);
                 WriteToLog(ex.Message);
             }
         }

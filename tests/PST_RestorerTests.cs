@@ -82,7 +82,7 @@ namespace PST_RestorerLogic.Tests
 
             Restore();
 
-            Assert.Contains(RecoveredOutline(), new[] { "Mail[a,b]", "Mail[b,a]" });
+            Assert.Contains(RecoveredOutline(), new[] { "Mail[a,b],Child[child]", "Mail[b,a],Child[child]", "Child[child],Mail[a,b]", "Child[child],Mail[b,a]" });
             string log = File.ReadAllText(Path.Combine(work, "out", "PST_Restorer.txt"));
             Assert.Contains("Error in adding new folder name", log);
             Assert.Contains("Error Restoring : " + broken, log);
