@@ -93,9 +93,8 @@ namespace PST_RestorerLogic
                 FileInfo[] pstFiles = curDir.GetFiles("*" + this.pst_Ext);
                 for (int x = 0; x < pstFiles.Length; x++) //need to process each pst split file
                 {
-                    FileInfo curFile = pstFiles[x]; ;
-                    Redemption.IRDOPstStore pstStore = null;
-                    pstStore = curSession.Stores.AddPSTStore(curFile.FullName);
+                    FileInfo curFile = pstFiles[x];
+                    Redemption.IRDOPstStore pstStore = curSession.Stores.AddPSTStore(curFile.FullName);
                     try
                     {
                         FileInfo[] TempFile = curDir.GetFiles("*.DK_ExchSyncData");
