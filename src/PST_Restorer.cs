@@ -97,10 +97,10 @@ namespace PST_RestorerLogic
                     Redemption.IRDOPstStore pstStore = curSession.Stores.AddPSTStore(curFile.FullName);
                     try
                     {
-                        FileInfo[] TempFile = curDir.GetFiles("*.DK_ExchSyncData");
+                        FileInfo[] syncDataFiles = curDir.GetFiles("*.DK_ExchSyncData");
                         // If the directory has no .DK_ExchSyncData file, indexing [0] throws, which
                         // the outer catch logs; its subfolders are still restored, under the current parent.
-                        Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData curFolderData = new Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData(TempFile[0].FullName);
+                        Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData curFolderData = new Dk_ExchangeObjects.Dk_ExchangeObjects.FolderData(syncDataFiles[0].FullName);
                         curFolderData.Desrialize();
                         string DestFolderName = curFolderData.DataFullName;
                         // Keeps the file name without its extension, e.g. "C:\b\Inbox.DK_ExchSyncData"
